@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Core.Services
+{
+	/// <summary>
+	/// Declares no members or behavior of its own.
+	/// </summary>
+	public class GameService 
+    {
+	}
+}
