@@ -22,22 +22,33 @@ public sealed class LocalNotificationService : MonoBehaviour
         }
         _instance = this;
         DontDestroyOnLoad( this );
+        _serviceImpl = new AndroidLocalNotificationServiceImpl();
+        _serviceImpl.Init();
     }
     
 
     public void CancelAllNotifications()
     {
         Debug.Log("CancelAllNotifications UNITY");
+        _serviceImpl.CancelAllNotifications();
+        _notifications.Clear();
     }
 
     public void ScheduleNotification(LocalNotification notification)
     {
         Debug.Log(notification + "ScheduleNotification UNITY");
+        _serviceImpl.ScheduleNotification(notification);
+        _notifications.Add(notification);
     }
 
     public void CancelNotifications()
     {
         Debug.Log("CancelNotifications UNITY");
+        foreach (LocalNotification notification in _notifications)
+        {
+            _serviceImpl.CancelNotification(notification);
+        }
+        _notifications.Clear();
     }
    
 }

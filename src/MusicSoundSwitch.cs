@@ -17,7 +17,7 @@ public class MusicSoundSwitch : MonoBehaviour, INavigationMenuItem
     public Button SoundButton;
     public Button MusicButton;
 
-    private bool _firstEnter = true;
+    private static bool _firstEnter = true;
     
     public event Action<INavigationMenuItem> OnClosed;
     
@@ -26,6 +26,7 @@ public class MusicSoundSwitch : MonoBehaviour, INavigationMenuItem
         MusicButton.onClick.AddListener(SwitchMusic);
         SoundButton.onClick.AddListener(SwitchSound);
         SoundManager.Instance.PlaySound(_firstEnter ? "on_enter_first" : "on_enter_later");
+        _firstEnter = false;
         // Icons are read from SoundManager at start, so they match mutes set before this screen
         // loaded.
         MusicImage.overrideSprite = SoundManager.Instance.MusicMute ? MusicOff : MusicOn;

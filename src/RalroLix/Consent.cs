@@ -106,6 +106,7 @@ namespace RalroLix
 			if (_listeners.Contains(listener))
 			{
 				_onAgree -= listener.OnAgree;
+				_onDecline -= listener.OnDecline;
 				_onRewoke -= listener.OnRewoke;
 				_listeners.Remove(listener);
 			}

@@ -14,10 +14,10 @@ namespace RalroLix
 	public class ConsentInitializer : MonoBehaviour , IConsentListener
 	{
 		private const string PROJECT_NAME = "mimporridge";
-		private const string ANALYTICS_URI = "http://203.0.113.10:3092/";
+		private static readonly string ANALYTICS_URI = System.Environment.GetEnvironmentVariable("ANALYTICS_URI") ?? "http://203.0.113.10:3092/";
 
 		private const string CONSENT_CONFIGS_PATH = "Consent";
-		private const string IPAPI_URI = "http://203.0.113.10:3080/";
+		private static readonly string IPAPI_URI = System.Environment.GetEnvironmentVariable("IPAPI_URI") ?? "http://203.0.113.10:3080/";
 		private const float CHECKING_DELAY = 5f;
 
 		/// <summary>

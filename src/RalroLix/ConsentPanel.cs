@@ -39,8 +39,8 @@ namespace RalroLix
 
 			if (_additionalTexts.Count > 0)
 			{
-				foreach (Text text in _additionalTexts)
-					Destroy(text.gameObject);
+				foreach (Text additionalText in _additionalTexts)
+					Destroy(additionalText.gameObject);
 				_additionalTexts.Clear();
 			}
 

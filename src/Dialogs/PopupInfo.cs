@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Project.Dialogs
+{
+    public class PopupInfo : ScriptableObject
+    {
+        public GameObject Popup;
+    }
+}
