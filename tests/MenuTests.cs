@@ -63,7 +63,6 @@ public class MenuTests : GameTest
     {
         Scene.Load();
         Scene.Set(Engine.Find("InfoButton").GetComponent<PopupNavigationButton>(), "_useParentalGate", gate);
-        Frames();
         Click("InfoButton");
         if (gate) AnswerGate(true);
         var popup = Engine.Find("InfoPopup(Clone)");
