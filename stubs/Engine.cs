@@ -25,11 +25,15 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Objects.FirstOrDefault(o => o.name == name);
 
+        private static List<MonoBehaviour> Behaviours => Objects.SelectMany(o => o._components.OfType<MonoBehaviour>()).ToList();
+
+        private static List<GameObject> Roots => _objects.Where(o => o.transform.parent == null).ToList();
+
         /// <summary>Awakes the scene's active objects, then runs each AfterSceneLoad method.</summary>
         public static void Load()
         {
             _loaded = true;
-            foreach (var root in _objects.Where(o => o.transform.parent == null).ToList()) AwakeTree(root);
+            foreach (var root in Roots) AwakeTree(root);
             var stubs = typeof(Engine).Assembly.GetName().Name;
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == stubs)))
                 foreach (var method in assembly.GetTypes().SelectMany(t => t.GetMethods(MEMBERS)))
@@ -45,7 +49,7 @@ namespace UnityEngine
             var due = _nextFrame.ToList();
             _nextFrame.Clear();
             due.ForEach(action => action());
-            var behaviours = Objects.SelectMany(o => o._components.OfType<MonoBehaviour>()).ToList();
+            var behaviours = Behaviours;
             foreach (var behaviour in behaviours.Where(b => !b._started))
             {
                 behaviour._started = true;
@@ -66,8 +70,7 @@ namespace UnityEngine
 
         public static void Pause(bool paused)
         {
-            foreach (var behaviour in Objects.SelectMany(o => o._components.OfType<MonoBehaviour>()).ToList())
-                Send(behaviour, "OnApplicationPause", paused);
+            foreach (var behaviour in Behaviours) Send(behaviour, "OnApplicationPause", paused);
         }
 
         /// <summary>Takes an object tree out of the scene as a prefab, registered with Resources when a path is given.</summary>
@@ -80,7 +83,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var root in _objects.Where(o => o.transform.parent == null).ToList()) Destroy(root);
+            foreach (var root in Roots) Destroy(root);
             _objects.Clear();
             _coroutines.Clear();
             _nextFrame.Clear();
