@@ -168,23 +168,24 @@ public static class Program
             Engine.Frame(Scene.FRAME);
             if (Time.realtimeSinceStartup < waitUntil || !commands.TryTake(out var command)) continue;
             var words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var argument = words.Length > 1 ? words[1] : "";
             switch (words.Length == 0 ? "" : words[0])
             {
                 case "quit": return;
                 case "click":
-                    var button = words.Length > 1 ? Engine.Find(words[1])?.GetComponent<Button>() : null;
-                    if (button == null) Console.WriteLine("No active button " + (words.Length > 1 ? words[1] : ""));
+                    var button = Engine.Find(argument)?.GetComponent<Button>();
+                    if (button == null) Console.WriteLine("No active button " + argument);
                     else button.onClick.Invoke();
                     break;
                 case "back": Engine.PressKey(KeyCode.Escape); break;
                 case "screen": Screen(); break;
-                case "ads" when words.Length > 1 && Enum.TryParse(words[1], out AdsType shown):
+                case "ads" when Enum.TryParse(argument, out AdsType shown):
                     Console.WriteLine("ShowAds: " + AdsManager.Instance.ShowAds(shown, new PrintingListener(), words.Length > 2 ? words[2] : null));
                     break;
-                case "hide" when words.Length > 1 && Enum.TryParse(words[1], out AdsType hidden):
+                case "hide" when Enum.TryParse(argument, out AdsType hidden):
                     AdsManager.Instance.HideAds(hidden);
                     break;
-                case "wait" when words.Length > 1 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):
+                case "wait" when float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):
                     waitUntil = Time.realtimeSinceStartup + seconds;
                     break;
                 case "pause": Engine.Pause(true); break;

@@ -8,7 +8,7 @@ public class AdsTests : GameTest, IAdsListener
 {
     private readonly List<string> _heard = new List<string>();
 
-    public void OnAdsCompleted(AdsType adsType, string status) => _heard.Add(adsType + " " + status);
+    void IAdsListener.OnAdsCompleted(AdsType adsType, string status) => _heard.Add(adsType + " " + status);
 
     private static bool Muted(string source) => Engine.Find(source).GetComponent<AudioSource>().mute;
 
