@@ -33,6 +33,8 @@ internal class AndroidLocalNotificationServiceImpl : ILocalNotificationService
 
     public void ScheduleNotification(LocalNotification notification)
     {
+        // Scheduling the same object again replaces its earlier notification.
+        CancelNotification(notification);
         _counter++;
         int id = _counter;
         // Whole seconds from now, truncated: a time 2.9 seconds ahead gives 2, and a past time
@@ -40,8 +42,6 @@ internal class AndroidLocalNotificationServiceImpl : ILocalNotificationService
         var delay = (long)(notification.scheduleTime - DateTime.Now).TotalSeconds;
 
         AndroidLocalNotificationCenter.SendNotification(id, delay, notification.title, notification.message, Color.white, true, true, true, string.Empty);
-        // Scheduling the same object twice throws here, after the second notification was already
-        // sent.
         _items.Add( notification, id );
     }
 

@@ -48,6 +48,8 @@ public class AppodealAdsService : AdsService, IBannerAdListener, IRewardedVideoA
 
 	private void InternalInit()
 	{
+		// Initialized once: later consent decisions no longer reach this service.
+		RalroLix.Consent.Unsubscribe(this);
 		// Your app key from Appodeal
 		string appKey = string.Empty;
 
@@ -316,12 +318,12 @@ public class AppodealAdsService : AdsService, IBannerAdListener, IRewardedVideoA
 	#endregion
 
 	/// <summary>
-	/// Runs for a decision on any agreement id; the consent flag itself is read from
-	/// AppodealConsentId.
+	/// Initializes Appodeal on the first decision for AppodealConsentId; the consent flag itself is
+	/// read from it.
 	/// </summary>
 	public void OnAgree(string id)
 	{
-		InternalInit();
+		if (id == AppodealConsentId) InternalInit();
 	}
 
 	public void OnRewoke(string id)
@@ -331,6 +333,6 @@ public class AppodealAdsService : AdsService, IBannerAdListener, IRewardedVideoA
 
 	public void OnDecline(string id)
 	{
-		InternalInit();
+		if (id == AppodealConsentId) InternalInit();
 	}
 }

@@ -59,8 +59,7 @@ public class MusicSoundSwitch : MonoBehaviour, INavigationMenuItem
 
     private void ParentalSucceed()
     {
-        // This toggles rather than opens, so passing the gate while the popup is shown hides it.
-        SettingsPopup.SetActive(!SettingsPopup.activeSelf);
+        SettingsPopup.SetActive(true);
         if (MainMenuNavigationController.Instance != null)
         {
             MainMenuNavigationController.Instance.AddMenuItem(this);

@@ -212,7 +212,7 @@ namespace RalroLix
 
 		IEnumerator CheckIpapiStatus ()
 		{
-			UnityWebRequest request = UnityWebRequest.Get(IPAPI_URI);
+			using UnityWebRequest request = UnityWebRequest.Get(IPAPI_URI);
 			Debug.Log("Checking EU status");
 			yield return request.Send();
 			Debug.Log("IPAPI info recieved");
