@@ -33,8 +33,8 @@ public class AppodealAdsService : AdsService, IBannerAdListener, IRewardedVideoA
 			RalroLix.Consent.Subscribe(this);
 
 			// get consent state and init appodeal if acceptable
-			var @state = RalroLix.Consent.GetConsentState(AppodealConsentId);
-			if(@state == RalroLix.ConsentState.UNDEFINED)
+			var state = RalroLix.Consent.GetConsentState(AppodealConsentId);
+			if(state == RalroLix.ConsentState.UNDEFINED)
 			{
 				return;
 			}
