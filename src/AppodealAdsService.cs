@@ -51,9 +51,7 @@ public class AppodealAdsService : AdsService, IBannerAdListener, IRewardedVideoA
 		// Initialized once: later consent decisions no longer reach this service.
 		RalroLix.Consent.Unsubscribe(this);
 		// Your app key from Appodeal
-		string appKey = string.Empty;
-
-		appKey = _androidKey;
+		string appKey = _androidKey;
 		Appodeal.setSmartBanners(false);
 
 		// These networks are disabled before initialize is called.
